@@ -55,19 +55,19 @@ namespace png2helper
 			}
 		}
 
-		private static void RunResizer()
+		internal static void RunResizer()
 		{
-			var destFolder = Path.Combine(Environment.CurrentDirectory, "src\\resources\\400");
+			var destFolder = Path.Combine(Environment.CurrentDirectory, "src", "resources", "400");
 			if (Directory.Exists(destFolder))
 			{
 				Directory.Delete(destFolder, true);
 			}
 			Directory.CreateDirectory(destFolder);
-			var imgsFolder = Path.Combine(Environment.CurrentDirectory, "src\\resources\\800");
+			var imgsFolder = Path.Combine(Environment.CurrentDirectory, "src", "resources", "800");
 			var imgs = DirectoryHelper.GetFiles(imgsFolder, new[] {"*.png", "*.jpg"});
 			foreach (var i in imgs)
 			{
-				var destfile = i.FullName.Replace("\\800\\", "\\400\\");
+				var destfile = i.FullName.Replace(imgsFolder, destFolder);
 				var f = new FileInfo(destfile);
 				if (!f.Directory.Exists)
 				{
@@ -80,13 +80,13 @@ namespace png2helper
 		private static bool _embedd;
 		private static bool _smallscreen;
 
-		private static void AssetResources()
+		internal static void AssetResources()
 		{
-			if (!File.Exists("src\\bada.as")) return;
-			var bada = File.ReadAllText("src\\bada.as");
+			if (!File.Exists(Path.Combine("src", "bada.as"))) return;
+			var bada = File.ReadAllText(Path.Combine("src", "bada.as"));
 			_embedd = bada.IndexOf("resources:Boolean = true") > 0;
 			_smallscreen = bada.IndexOf("smallscreen:Boolean = true") > 0;
-			var resFolder = Path.Combine(Environment.CurrentDirectory, "src\\resources\\" + (_smallscreen ? "400" : "800"));
+			var resFolder = Path.Combine(Environment.CurrentDirectory, "src", "resources", _smallscreen ? "400" : "800");
 			var imgs = DirectoryHelper.GetFiles(resFolder, new[] { "*.png", "*.jpg" });
 			var files = Directory.GetFiles(Environment.CurrentDirectory, "*.as2proj");
 			if (files.Length == 0)
@@ -179,7 +179,7 @@ namespace png2helper
 				{
 					foreach (var i in imgs)
 					{
-						var file = i.FullName.ToLowerInvariant().Replace(Environment.CurrentDirectory.ToLowerInvariant() + "\\", string.Empty);
+						var file = i.FullName.ToLowerInvariant().Replace(Environment.CurrentDirectory.ToLowerInvariant() + Path.DirectorySeparatorChar, string.Empty);
 						var assetNode = new XElement("asset");
 						assetNode.SetAttributeValue("embedded", "1");
 						assetNode.SetAttributeValue("bitmap", file.IndexOf(".bitmap.", StringComparison.OrdinalIgnoreCase) > -1 ? "True" : "False");
