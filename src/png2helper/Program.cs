@@ -108,7 +108,6 @@ namespace png2helper
 				newDoc.Root.Add(new XComment("some comment"));
 				if (node.Name == "output")
 				{
-					var outputNode = new XElement("output");
 					var width = 0;
 					var height = 0;
 					foreach(var outputChild in  node.Elements())
@@ -159,7 +158,6 @@ namespace png2helper
 							}
 							child.SetAttributeValue("height", wh);
 						}
-						outputNode.Add(child);
 					}
 				}
 				if (node.Name != "library")
