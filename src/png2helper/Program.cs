@@ -144,19 +144,19 @@ namespace png2helper
 						}
 						if (h != null)
 						{
-							var wh = 0;
-							if (int.TryParse(h.Value, out wh))
+							var ht = 0;
+							if (int.TryParse(h.Value, out ht))
 							{
 								if (isLandscape)
 								{
-									wh = _smallscreen ? 240 : 480;
+									ht = _smallscreen ? 240 : 480;
 								}
 								if (!isLandscape)
 								{
-									wh = _smallscreen ? 400 : 800;
+									ht = _smallscreen ? 400 : 800;
 								}
 							}
-							child.SetAttributeValue("height", wh);
+							child.SetAttributeValue("height", ht);
 						}
 					}
 				}
