@@ -135,7 +135,7 @@ namespace png2helper
 								{
 									wd = _smallscreen ? 400 : 800;
 								}
-								if (!isLandscape)
+								else
 								{
 									wd = _smallscreen ? 240 : 480;
 								}
@@ -151,7 +151,7 @@ namespace png2helper
 								{
 									ht = _smallscreen ? 240 : 480;
 								}
-								if (!isLandscape)
+								else
 								{
 									ht = _smallscreen ? 400 : 800;
 								}
